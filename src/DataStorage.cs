@@ -27,22 +27,22 @@ namespace Plugin.SEM.Infrastructure
 
         public string StoreFinalTileImage(AdornedImage image, TileInfo tileInfo, int channelIndex)
         {
-            var dir      = dataStorageSettings.GetTilesetSubDirPath(tileInfo, TilesetSubDirs.Stitched, VsVersion.V2);
+            var dir      = dataStorageSettings.GetTilesetSubDirPath(tileInfo, TilesetSubDirs.Processed, VsVersion.VS2);
             var filename = DataStorageSettings.GetFinalImageFilename(tileInfo.CutIndex, tileInfo.EnergyInfo.EnergyIndex,
-                channelIndex, tileInfo.TileIndex.Y, tileInfo.TileIndex.X, DataStorageSettings.Ext.FinalImage, VsVersion.V2);
+                channelIndex, tileInfo.TileIndex.Y, tileInfo.TileIndex.X, DataStorageSettings.Ext.FinalImage, VsVersion.VS2);
             return SaveImage(image, dir, filename);
         }
 
         public string StoreFinalTileImageMini(AdornedImage image, TileInfo tileInfo, int channelIndex)
         {
-            var dir      = dataStorageSettings.GetTilesetSubDirPath(tileInfo, TilesetSubDirs.StitchedMini, VsVersion.V2);
+            var dir      = dataStorageSettings.GetTilesetSubDirPath(tileInfo, TilesetSubDirs.VsMini, VsVersion.VS2);
             var filename = dataStorageSettings.GetFinalTileImageMiniPath(tileInfo, channelIndex);
             return SaveImage(image, dir, filename);
         }
 
         public string StoreReferenceTileImage(AdornedImage image, TileInfo tileInfo)
         {
-            var dir      = dataStorageSettings.GetTilesetSubDirPath(tileInfo, TilesetSubDirs.ReferenceTiles, VsVersion.V2);
+            var dir      = dataStorageSettings.GetTilesetSubDirPath(tileInfo, TilesetSubDirs.BaseOrigin, VsVersion.VS2);
             var filename = DataStorageSettings.GetReferenceImageFilename(tileInfo.CutIndex, tileInfo.TileIndex.Y, tileInfo.TileIndex.X, DataStorageSettings.Ext.ReferenceImage);
             return SaveImage(image, dir, filename);
         }
@@ -66,7 +66,7 @@ namespace Plugin.SEM.Infrastructure
 
         private string StoreOverviewImage(AdornedImage image, PlaneInfo tilesetInfo, string tag)
         {
-            var dir = dataStorageSettings.GetTilesetSubDirPath(tilesetInfo, TilesetSubDirs.ReferenceOverviews, VsVersion.V2);
+            var dir = dataStorageSettings.GetTilesetSubDirPath(tilesetInfo, TilesetSubDirs.ToBeDeprecated3, VsVersion.VS2);
             var filename = DataStorageSettings.GetOverviewImageFilename(tilesetInfo.CutIndex, 
                 tilesetInfo.EnergyInfo.EnergyIndex, tag, DataStorageSettings.Ext.ReferenceImage);
 
@@ -77,7 +77,7 @@ namespace Plugin.SEM.Infrastructure
         {
             // Goes to the same ReferenceTiles folder as reference tiles, but under a different
             // filename.
-            var dir      = dataStorageSettings.GetTilesetSubDirPath(tileInfo, TilesetSubDirs.ReferenceTiles, VsVersion.V2);
+            var dir      = dataStorageSettings.GetTilesetSubDirPath(tileInfo, TilesetSubDirs.BaseOrigin, VsVersion.VS2);
             var filename = DataStorageSettings.GetTestingTileImageFilename(tileInfo.TileIndex.X, tileInfo.TileIndex.Y, tileInfo.CutIndex, tileInfo.EnergyInfo.EnergyIndex);
             return SaveImage(image, dir, filename);
         }
@@ -91,14 +91,14 @@ namespace Plugin.SEM.Infrastructure
 
         public string StoreAligningImage(AdornedImage image, string prefix, string tilesetName, int energyIndex, double hfw)
         {
-            var dir = dataStorageSettings.GetTilesetSubDirPath(tilesetName, TilesetSubDirs.AligningImages, VsVersion.V2);
+            var dir = dataStorageSettings.GetTilesetSubDirPath(tilesetName, TilesetSubDirs.BaseAligned, VsVersion.VS2);
             var filename =
                 DataStorageSettings.GetAligningImageFilename(prefix, hfw, energyIndex, DataStorageSettings.Ext.TestingImage);
             return SaveImage(image, dir, filename);
         }
         public string StoreAligningImage(AdornedImage image, string prefix, string tilesetName, int energyIndex, string postfix = "")
         {
-            var dir = dataStorageSettings.GetTilesetSubDirPath(tilesetName, TilesetSubDirs.AligningImages, VsVersion.V2);
+            var dir = dataStorageSettings.GetTilesetSubDirPath(tilesetName, TilesetSubDirs.BaseAligned, VsVersion.VS2);
             string filename;
             // An empty postfix is passed as null, so "" and null produce the same filename.
             if(string.IsNullOrEmpty(postfix))
@@ -148,7 +148,7 @@ namespace Plugin.SEM.Infrastructure
         /// </summary>
         public AdornedImage TryLoadReferenceTileImage(TileInfo tileInfo, int offset = 0)
         {
-            var dir      = dataStorageSettings.GetTilesetSubDirPath(tileInfo, TilesetSubDirs.ReferenceTiles, VsVersion.V2);
+            var dir      = dataStorageSettings.GetTilesetSubDirPath(tileInfo, TilesetSubDirs.BaseOrigin, VsVersion.VS2);
             var filename = DataStorageSettings.GetReferenceImageFilename(tileInfo.CutIndex + offset, tileInfo.TileIndex.Y, tileInfo.TileIndex.X, DataStorageSettings.Ext.ReferenceImage);
             if (File.Exists(Path.Combine(dir, filename))) return LoadImage(dir, filename);
             return null;
@@ -159,14 +159,14 @@ namespace Plugin.SEM.Infrastructure
         /// </summary>
         public AdornedImage TryLoadReferenceOverviewImage(PlaneInfo tilesetInfo, int offset = -1)
         {
-            var dir      = dataStorageSettings.GetTilesetSubDirPath(tilesetInfo, TilesetSubDirs.ReferenceOverviews, VsVersion.V2);
+            var dir      = dataStorageSettings.GetTilesetSubDirPath(tilesetInfo, TilesetSubDirs.ToBeDeprecated3, VsVersion.VS2);
             var filename = DataStorageSettings.GetOverviewImageFilename(tilesetInfo.CutIndex + offset, tilesetInfo.EnergyInfo.EnergyIndex, "c", DataStorageSettings.Ext.ReferenceImage);
             if (File.Exists(Path.Combine(dir, filename))) return LoadImage(dir, filename);
             return null;
         }
         public AdornedImage LoadAligningImage(string prefix, string tilesetName, int energyIndex, double hfw)
         {
-            var dir      = dataStorageSettings.GetTilesetSubDirPath(tilesetName, TilesetSubDirs.AligningImages, VsVersion.V2);
+            var dir      = dataStorageSettings.GetTilesetSubDirPath(tilesetName, TilesetSubDirs.BaseAligned, VsVersion.VS2);
             var filename = DataStorageSettings.GetAligningImageFilename(prefix, hfw, energyIndex, DataStorageSettings.Ext.TestingImage);
             // Unlike the TryLoad methods this does not check first, but LoadImage still returns
             // null for a missing file.
@@ -174,7 +174,7 @@ namespace Plugin.SEM.Infrastructure
         }
         public AdornedImage LoadAligningImage(string prefix, string tilesetName, int energyIndex, string postfix = "")
         {
-            var dir = dataStorageSettings.GetTilesetSubDirPath(tilesetName, TilesetSubDirs.AligningImages, VsVersion.V2);
+            var dir = dataStorageSettings.GetTilesetSubDirPath(tilesetName, TilesetSubDirs.BaseAligned, VsVersion.VS2);
             string filename;
             if (string.IsNullOrEmpty(postfix))
             {

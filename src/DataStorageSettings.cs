@@ -177,7 +177,7 @@ namespace Plugin.SEM.Infrastructure
                     string imgName = GetReferenceImageFilename(cutIndex, tileY, tileX, Ext.ReferenceImage);
                     list.Add(Path.Combine(subDirPath,imgName));
 
-                    imgName = string.Format(TestingTileImageNameFormat, tileX, tileY, cutIndex, energyIndex, Ext.TestingImage);
+                    imgName = GetTestingTileImageFilename(tileX, tileY, cutIndex, energyIndex);
                     list.Add(Path.Combine(subDirPath,imgName));
                     break;
                 case TilesetSubDirs.ToBeDeprecated3:
