@@ -113,8 +113,8 @@ namespace Plugin.SEM.Infrastructure
         }
 
         /// <summary>
-        /// A false result from ImageIO.Save is not an exception, so it retries without logging or
-        /// sleeping; after 30 false results the path is still returned.
+        /// A false result from ImageIO.Save is retried like an exception; once all retries fail,
+        /// the last exception is thrown instead of the path being returned.
         /// </summary>
         private static string SaveImage(AdornedImage image, string dir, string filename)
         {
@@ -128,6 +128,7 @@ namespace Plugin.SEM.Infrastructure
                     // failed write.
                     if (!Directory.Exists(dir)) DirUtils.CreateDirectoryRecursively(dir);
                     if (ImageIO.Save(image, path)) break;
+                    throw new IOException($"ImageIO.Save returned false for {path}");
                 }
                 catch (Exception e)
                 {

@@ -153,13 +153,15 @@ namespace Plugin.SEM.Infrastructure
         public List<string> GetImagePath(string tilesetName, TilesetSubDirs dir, int cutIndex, int energyIndex, int numberOfEnergies, int channel, int tileX, int tileY)
         {
             var list = new List<string>();
+            var tileLayer = GetTileLayer(tilesetName);
+            if (tileLayer == null) return list;
             EnergyInfo energyInfo = new EnergyInfo { EnergyIndex = energyIndex };
             TileInfo tileInfo = new TileInfo
             {
                 CutIndex = cutIndex,
                 EnergyInfo = energyInfo,
                 TileIndex = new Pair<int>(tileX, tileY),
-                TilesetGuid = GetTileLayer(tilesetName).Guid
+                TilesetGuid = tileLayer.Guid
             };
 
             switch (dir)
@@ -609,10 +611,10 @@ namespace Plugin.SEM.Infrastructure
             {
                 return string.Empty;
             }
-            // absolutePath must start with the current project's location followed by one
-            // separator. A shorter string makes Remove throw ArgumentOutOfRangeException. The
-            // application's current project is used even when projectInfo was supplied.
-            var relativePath = absolutePath.Remove(0, application.CurrentProject.FileSystemLocation.Length + 1);//+1 for '\'
+            // absolutePath must start with the project's location followed by one separator. A
+            // shorter string makes Remove throw ArgumentOutOfRangeException. A supplied projectInfo
+            // is used, as for the absolute paths.
+            var relativePath = absolutePath.Remove(0, GetProjectFileSystemLocation().Length + 1);//+1 for '\'
             return relativePath;
         }
 

@@ -68,10 +68,12 @@ namespace Plugin.SEM.Infrastructure
         // Picks the nearest used level at or above the reference; failing that, the highest one
         // below it. E.g. reference 5 kV and used levels 3, 4, 7 kV: the result is 7 kV. With only
         // 3 and 4 kV used, the result is 4 kV.
+        // With no reference level, the first level stands in for it, as in the branch above.
+        var referenceEnergy = semMeaSettings.ReferenceEnergyLevel ?? semMeaSettings.EnergyLevels.First();
         newReferenceEnergy =
-          semMeaSettings.UsedEnergyLevels.Where(v => v.BeamHighVoltage.RawValue >= semMeaSettings.ReferenceEnergyLevel.BeamHighVoltage.RawValue)
+          semMeaSettings.UsedEnergyLevels.Where(v => v.BeamHighVoltage.RawValue >= referenceEnergy.BeamHighVoltage.RawValue)
               .OrderBy(v => v.BeamHighVoltage.RawValue)
-              .Concat(semMeaSettings.UsedEnergyLevels.Where(v => v.BeamHighVoltage.RawValue < semMeaSettings.ReferenceEnergyLevel.BeamHighVoltage.RawValue)
+              .Concat(semMeaSettings.UsedEnergyLevels.Where(v => v.BeamHighVoltage.RawValue < referenceEnergy.BeamHighVoltage.RawValue)
                   .OrderByDescending(v => v.BeamHighVoltage.RawValue)).First();
       }
 

@@ -1,5 +1,6 @@
 // Stand-in for the vendor's image type and image file library, which cannot be had here: an image
 // holds a bitmap; ImageIO writes it as TIFF or JPEG by the file's extension and reads it back.
+// A file that can't be written gives false rather than an exception, as the caller expects.
 // Files are opened through FileStream, so MONO_IOMAP maps backslashes in paths.
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -20,6 +21,7 @@ namespace Rendario.Imaging
 
 namespace Common.SimpleImageProcessing
 {
+    using System;
     using Rendario.Imaging;
 
     public static class ImageIO
@@ -28,9 +30,16 @@ namespace Common.SimpleImageProcessing
         {
             var extension = Path.GetExtension(path).ToLowerInvariant();
             var format = extension == ".jpg" || extension == ".jpeg" ? ImageFormat.Jpeg : ImageFormat.Tiff;
-            using (var stream = new FileStream(path, FileMode.Create, FileAccess.Write))
+            try
             {
-                image.Bitmap.Save(stream, format);
+                using (var stream = new FileStream(path, FileMode.Create, FileAccess.Write))
+                {
+                    image.Bitmap.Save(stream, format);
+                }
+            }
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+            {
+                return false;
             }
             return true;
         }

@@ -81,5 +81,13 @@ namespace Plugin.SEM.Infrastructure.Tests
             Assert.Null(storage.LoadAligningImage("q", "Tiles A", 1));
             Assert.Null(storage.LoadAligningImage("q", "Tiles A", 1, 5.0));
         }
+
+        [Fact]
+        public void AWriteThatFailsOnEveryTryThrowsInsteadOfGivingThePath()
+        {
+            Directory.CreateDirectory(host.Settings.GetImagePath("Tiles A", TilesetSubDirs.BaseOrigin, 2, 1, 3, 1, 4, 5)[0]);
+
+            Assert.Throws<IOException>(() => storage.StoreReferenceTileImage(StorageHost.MakeImage(), host.Tile));
+        }
     }
 }

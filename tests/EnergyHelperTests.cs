@@ -52,6 +52,7 @@ namespace Plugin.SEM.Infrastructure.Tests
             Assert.Equal(new[] { 1 }, Used(noTemplateNoneUsed));
             Assert.Equal(1, noTemplateNoneUsed.ReferenceEnergyIndex);
             Assert.Equal(new[] { 0 }, Used(ChooseReference(-1, -1)));
+            Assert.Equal(1, ChooseReference(-1, -1, 1, 3).ReferenceEnergyIndex);
         }
 
         [Fact]

@@ -1,5 +1,7 @@
+using System;
 using System.IO;
 using System.Runtime.Serialization;
+using System.Xml;
 using Plugin.SEM.Infrastructure.Shared;
 using Xunit;
 
@@ -27,13 +29,41 @@ namespace Plugin.SEM.Infrastructure.Tests
             public int Frames { get => (int)Get(); set => Set(value); }
         }
 
-        private static T RoundTrip<T>(SerializableBase settings)
+        [DataContract(Name = "Settings", Namespace = "urn:sem-tests", IsReference = true)]
+        public class SettingsV3 : SerializableBase
+        {
+            public object Part { get => Get(); set => Set(value); }
+        }
+
+        [DataContract(Namespace = "urn:other")]
+        public class Gadget
+        {
+            [DataMember]
+            public int Size;
+        }
+
+        /// <summary>
+        /// Reads a value of a type it doesn't know into an UnknownTypeHolder, as a reader of an older version would.
+        /// </summary>
+        private class HoldUnknownTypes : DataContractResolver
+        {
+            public override Type ResolveName(string typeName, string typeNamespace, Type declaredType, DataContractResolver knownTypeResolver)
+                => knownTypeResolver.ResolveName(typeName, typeNamespace, declaredType, null) ?? typeof(UnknownTypeHolder);
+
+            public override bool TryResolveType(Type type, Type declaredType, DataContractResolver knownTypeResolver, out XmlDictionaryString typeName, out XmlDictionaryString typeNamespace)
+                => knownTypeResolver.TryResolveType(type, declaredType, null, out typeName, out typeNamespace);
+        }
+
+        private static readonly DataContractSerializer Holding = new DataContractSerializer(typeof(SettingsV3),
+            new DataContractSerializerSettings { KnownTypes = new[] { typeof(UnknownTypeHolder) }, DataContractResolver = new HoldUnknownTypes() });
+
+        private static T RoundTrip<T>(SerializableBase settings, DataContractSerializer writer = null, DataContractSerializer reader = null)
         {
             using (var stream = new MemoryStream())
             {
-                new DataContractSerializer(settings.GetType()).WriteObject(stream, settings);
+                (writer ?? new DataContractSerializer(settings.GetType())).WriteObject(stream, settings);
                 stream.Position = 0;
-                return (T)new DataContractSerializer(typeof(T)).ReadObject(stream);
+                return (T)(reader ?? new DataContractSerializer(typeof(T))).ReadObject(stream);
             }
         }
 
@@ -54,6 +84,16 @@ namespace Plugin.SEM.Infrastructure.Tests
             Assert.Equal("scan", loaded.Name);
             Assert.Equal(2.5, loaded.GetUnknownData()["Extra"]);
             Assert.False(loaded.GetUnknownData().ContainsKey("Name"));
+        }
+
+        [Fact]
+        public void AValueOfAnUnresolvedTypeIsSavedBackAsItWasLoaded()
+        {
+            var first = RoundTrip<SettingsV3>(new SettingsV3 { Part = new Gadget { Size = 3 } }, new DataContractSerializer(typeof(SettingsV3), new[] { typeof(Gadget) }), Holding);
+            var second = RoundTrip<SettingsV3>(first, Holding, Holding);
+
+            Assert.Contains(">3<", ((UnknownTypeHolder)first.Part).RawData);
+            Assert.Equal(((UnknownTypeHolder)first.Part).RawData, ((UnknownTypeHolder)second.Part).RawData);
         }
 
         [Fact]

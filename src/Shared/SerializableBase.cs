@@ -232,7 +232,8 @@ namespace Plugin.SEM.Infrastructure.Shared
   }
 
   /// <summary>
-  /// Holds the outer XML of an element verbatim and writes it back unchanged.
+  /// Holds the inner XML of an element verbatim and writes it back unchanged inside the
+  /// serializer's own wrapper element.
   /// </summary>
   public class UnknownTypeHolder : IXmlSerializable
   {
@@ -245,7 +246,7 @@ namespace Plugin.SEM.Infrastructure.Shared
 
     public void ReadXml(XmlReader reader)
     {
-      this.RawData = reader.ReadOuterXml();
+      this.RawData = reader.ReadInnerXml();
     }
 
     public void WriteXml(XmlWriter writer)
