@@ -21,11 +21,11 @@ namespace Plugin.SEM.Infrastructure
         public MapsLoggingAdapter(IAdapterLoggingService adapterLoggingService)
         {
             loggingService = adapterLoggingService;
-            // All three rolling files live in the host's log location, and their names must equal
-            // the LogFiles constants used as keys.
-            jobLog = new RollingFileWriter(Path.Combine(loggingService.LogLocation, "Maps3.SEM.Jobs.log"));
-            psLog = new RollingFileWriter(Path.Combine(loggingService.LogLocation, "Maps3.PS.log"));
-            ipLog = new RollingFileWriter(Path.Combine(loggingService.LogLocation, "Maps3.SEM.ImageProcessing.log"));
+            // All three rolling files live in the host's log location, named by the LogFiles
+            // constants that are also their keys.
+            jobLog = new RollingFileWriter(Path.Combine(loggingService.LogLocation, LogFiles.Jobs));
+            psLog = new RollingFileWriter(Path.Combine(loggingService.LogLocation, LogFiles.ProcessingService));
+            ipLog = new RollingFileWriter(Path.Combine(loggingService.LogLocation, LogFiles.ImageProcessing));
             nameToLog.Add(LogFiles.Jobs, jobLog);
             nameToLog.Add(LogFiles.ProcessingService, psLog);
             nameToLog.Add(LogFiles.ImageProcessing, ipLog);
