@@ -111,12 +111,12 @@ namespace Plugin.SEM.Infrastructure
 		  return directoriesList;
 	  }
 
-	  public static List<string> GetFilesRecursive(string b, string mask = "*.*")
+	  public static List<string> GetFilesRecursive(string path, string mask = "*.*")
 		{
 			List<string> result = new List<string>();
 			Stack<string> stack = new Stack<string>();
  
-			stack.Push(b);
+			stack.Push(path);
  
 			while (stack.Count > 0)
 			{

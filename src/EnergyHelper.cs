@@ -43,9 +43,9 @@ namespace Plugin.SEM.Infrastructure
                 n.BeamHighVoltage.RawValue - templateReferenceEnergy.BeamHighVoltage.RawValue))
                 .First();
 
-            var closedEnergyIndex = semMeaSettings.EnergyLevels.ToList().IndexOf(closestEnergy);
+            var closestEnergyIndex = semMeaSettings.EnergyLevels.ToList().IndexOf(closestEnergy);
 
-            semMeaSettings.SetMeaEnergyUseFlag(closedEnergyIndex, true);
+            semMeaSettings.SetMeaEnergyUseFlag(closestEnergyIndex, true);
           }
 
           // If there are not energies above it - Take the closest one that is bellow
