@@ -299,8 +299,7 @@ namespace Plugin.SEM.Infrastructure
             {
                 pluginName = Vs1PluginName;
             }
-            var path = Path.Combine(fsLocation, "PluginData", pluginName);
-            return path;
+            return Path.Combine(fsLocation, "PluginData", pluginName);
         }
 
         public string LayersDataStoragePath
@@ -614,8 +613,7 @@ namespace Plugin.SEM.Infrastructure
             // absolutePath must start with the project's location followed by one separator. A
             // shorter string makes Remove throw ArgumentOutOfRangeException. A supplied projectInfo
             // is used, as for the absolute paths.
-            var relativePath = absolutePath.Remove(0, GetProjectFileSystemLocation().Length + 1);//+1 for '\'
-            return relativePath;
+            return absolutePath.Remove(0, GetProjectFileSystemLocation().Length + 1);//+1 for '\'
         }
 
         /// <summary>
@@ -714,9 +712,8 @@ namespace Plugin.SEM.Infrastructure
         /// </summary>
         private ITileLayer GetTileLayer(string tilesetName)
         {
-            ITileLayer result = layersManagerService.GetAllLayers().OfType<ITileLayer>()
+            return layersManagerService.GetAllLayers().OfType<ITileLayer>()
                 .FirstOrDefault(t => t.DisplayName == tilesetName);
-            return result;
         }
 
         /// <summary>
